@@ -412,7 +412,7 @@ private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) {
   		if(sampleid == "")
 			sampleid				= projectData.SampleName;
   		
-    	string projDirTxt       = projectDir + "\\" + sampleid + ".txt";
+    	string projDirTxt       = projectDir + "\\" + sampleid + properties.InputFilesExtension;
     
     	ISNPRecord2 snp         = null;
    		float lrr               = 0;
