@@ -5,6 +5,8 @@ using System.Configuration;
 using System.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading.Tasks;
 using Illumina.GenomeStudio.ColumnPlugin;
 
 namespace UniversalCNVAdapterPlugin {
@@ -105,7 +107,7 @@ namespace UniversalCNVAdapterPlugin {
 			// -1 and cols[-1] throws, which the caller wraps as a parseAppOutput failure.
 			int confidenceIndex	= Array.IndexOf(outputCols, Confidence);
 			
-			float confidenceValue 	= float.Parse(cols[confidenceIndex]);
+			float confidenceValue 	= float.Parse(cols[confidenceIndex], CultureInfo.InvariantCulture);
 			// A region is kept only when its confidence is strictly above ScoreThreshold; a value
 			// equal to the threshold is dropped, and so is a NaN, because every comparison with
 			// NaN is false.
@@ -123,7 +125,7 @@ namespace UniversalCNVAdapterPlugin {
 			cnv.chr             = chr;
 			cnv.start           = int.Parse(cols[startIdx]);
 			cnv.stop            = int.Parse(cols[stopIdx]);
-			cnv.value           = float.Parse(cols[valueIdx]);
+			cnv.value           = float.Parse(cols[valueIdx], CultureInfo.InvariantCulture);
 			cnv.confidence      = confidenceValue;
 
 			cnvbook.Add(cnv);
@@ -228,19 +230,22 @@ namespace UniversalCNVAdapterPlugin {
 		
 		StreamReader stdOut            = null;
 	StreamReader stdErr                = null;
+	Task<String> stdOutText            = null;
+	Task<String> stdErrText            = null;
 	if(properties.RedirectOutput) {
 			stdOut                             = myProcess.StandardOutput;
 		stdErr				   = myProcess.StandardError;
+			// Both streams are read while the tool runs, so a full pipe buffer cannot block it.
+			stdOutText                         = stdOut.ReadToEndAsync();
+			stdErrText                         = stdErr.ReadToEndAsync();
 		}
 		
-		// Both streams are read only after the process exits. If the tool fills a redirected pipe
-		// buffer before exiting, WaitForExit can block forever.
 		myProcess.WaitForExit();
 		
 		String output                  = "";
 	if(myProcess.HasExited && properties.RedirectOutput) {
-			output                        = stdOut.ReadToEnd();
-			output			      += stdErr.ReadToEnd();
+			output                        = stdOutText.Result;
+			output			      += stdErrText.Result;
 	    }
 	// A second read returns nothing once the first has consumed the streams, so this only matters
 	// if the first branch did not run.
@@ -248,6 +253,7 @@ namespace UniversalCNVAdapterPlugin {
 			output                        = stdOut.ReadToEnd();
 		output			      += stdErr.ReadToEnd();
 		}
+		myProcess.Dispose();
 		
 		if(properties.RedirectOutput) {
 	    	// The log is written to intDir, not tempDir, so deleteTempFiles does not remove it.
@@ -475,28 +481,27 @@ private string getColumnValue(ISNPRecord2 snp, String currentColumn) {
         colValue    = snp.ChromosomePosition.ToString();
     else if(currentColumn == LogRRatio) {
         float lrr   = snp.LogR;
-        // float.ToString uses the current culture, so the decimal separator can be a comma; the
-        // external tool has to accept that.
-        colValue    = lrr.ToString();
+        // Numbers are written with a dot as decimal separator, whatever the current culture.
+        colValue    = lrr.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == BAlleleFreq) {
         float baf   = snp.BAlleleFreq;
-        colValue    = baf.ToString();
+        colValue    = baf.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == XRaw) {
         float xRaw  = snp.RawX;
-        colValue    = xRaw.ToString();
+        colValue    = xRaw.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == YRaw) {
         float yRaw  = snp.RawY;
-        colValue    = yRaw.ToString();
+        colValue    = yRaw.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == XNorm) {
         float xNorm = snp.NormX;
-        colValue    = xNorm.ToString();
+        colValue    = xNorm.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == YNorm) {
         float yNorm = snp.NormY;
-        colValue    = yNorm.ToString();
+        colValue    = yNorm.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == Call)
         colValue    = snp.Call.ToString();
     else if(currentColumn == HetFreq)
-        colValue    = snp.HetFreq.ToString();
+        colValue    = snp.HetFreq.ToString(CultureInfo.InvariantCulture);
     else if(currentColumn == ExpClusters) {
         // ExpClusters and IntensityOnly are decided from the SNP name prefix alone: "cnv" gives 1
         // cluster and intensity-only, a leading M gives 2, and anything else gives 3.

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Configuration;
@@ -69,10 +70,8 @@ namespace UniversalCNVAdapterPlugin
             string dllConfigFile = Path.Combine(Application.StartupPath, "CNVAlgorithm");
             dllConfigFile = Path.Combine(dllConfigFile, "UniversalCNVAdapter");
             dllConfigFile = Path.Combine(dllConfigFile, dllFile);
-            // OpenExeConfiguration appends ".config" to the given path, but this check only tests
-            // the DLL itself; a present DLL with no .config yields an empty settings collection
-            // rather than this exception.
-            if (File.Exists(dllConfigFile)) 
+            // OpenExeConfiguration appends ".config" to the given path, so that is the file checked.
+            if (File.Exists(dllConfigFile + ".config")) 
             {
                 // Load a config file from a custom location.
                 config = ConfigurationManager.OpenExeConfiguration(dllConfigFile);
@@ -84,7 +83,7 @@ namespace UniversalCNVAdapterPlugin
             {
                 // Construction fails outright, so no instance with only default values is ever
                 // handed to callers.
-                throw new Exception("Missing config file: " + dllConfigFile);
+                throw new Exception("Missing config file: " + dllConfigFile + ".config");
             }
         }
 
@@ -133,11 +132,9 @@ namespace UniversalCNVAdapterPlugin
             }
             if (!string.IsNullOrEmpty(appSettings["ScoreThreshold"].Value)) 
             {
-                // Parsing uses the current culture, so "2.5" may fail or misread where the decimal
-                // separator is a comma. A loaded value is stored directly and skips the clamp in
-                // the ScoreThreshold setter, so a negative or huge value from the file stays as
-                // written.
-                this.scoreThreshold = float.Parse(appSettings["ScoreThreshold"].Value);
+                // The value takes a dot as decimal separator whatever the culture, and passes the
+                // clamp in the ScoreThreshold setter.
+                this.ScoreThreshold = float.Parse(appSettings["ScoreThreshold"].Value, CultureInfo.InvariantCulture);
             }
             if(!string.IsNullOrEmpty(appSettings["CommandLineParams"].Value)) 
             {

@@ -1,7 +1,9 @@
 // Stand-in for the third-party CNV program that the plug-in runs (the real one is the user's to obtain).
+// It reads and writes numbers with a dot, whatever the machine's culture, and prints a line a region.
 // Rule: copy number = round(normal x 2^LogR), normal 2 (1 on X and Y for a male); score = 10 x sum of |LogR| over the run.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -12,6 +14,7 @@ namespace CnvProgram {
 
         // Arguments: input file, output file, sample id, gender.
         static int Main(string[] args) {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             string[] lines = File.ReadAllLines(args[0]);
             string[] header = lines[0].Split('\t');
             int chrCol = Array.IndexOf(header, "Chromosome");
@@ -37,6 +40,7 @@ namespace CnvProgram {
                 float score = 10 * run.Sum(p => Math.Abs(p.LogR));
                 output.Add(string.Join("\t", args[2], chr, run[0].Pos, run[run.Count - 1].Pos, run.Count,
                     run.Average(p => p.LogR), run[run.Count - 1].Pos - run[0].Pos + 1, args[3], copyNumber(first), score));
+                Console.WriteLine("CnvProgram: region " + output[output.Count - 1]);
             }
             File.WriteAllLines(args[1], output);
             Console.WriteLine("CnvProgram: " + (output.Count - 1) + " regions in " + probes.Count + " probes of sample " + args[2]);

@@ -16,6 +16,7 @@ namespace UniversalCNVAdapter.Tests {
         readonly string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         readonly string work;
         int samples;
+        string locale;
 
         public UniversalCNVAdapterTests() {
             foreach (string file in Directory.GetFiles(HostBuild, "*", SearchOption.AllDirectories)) {
@@ -55,38 +56,45 @@ namespace UniversalCNVAdapter.Tests {
             ProcessStartInfo start = new ProcessStartInfo(Path.Combine(dir, "ExampleHost.exe"), string.Join(" ", args.Select(a => "\"" + a + "\""))) {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (locale != null) start.EnvironmentVariables["LC_ALL"] = locale;
             using (Process host = Process.Start(start)) {
                 var err = host.StandardError.ReadToEndAsync();
-                string output = host.StandardOutput.ReadToEnd();
-                host.WaitForExit();
-                return Tuple.Create(host.ExitCode, output, err.Result);
+                var output = host.StandardOutput.ReadToEndAsync();
+                bool exited = host.WaitForExit(120000);
+                if (!exited) host.Kill();
+                Assert.True(exited, "The host hung.");
+                return Tuple.Create(host.ExitCode, output.Result, err.Result);
             }
         }
 
         string[] WorkFiles() { return Directory.GetFiles(work).Select(Path.GetFileName).OrderBy(f => f).ToArray(); }
 
+        // The program reads and writes numbers with a dot, also where the host's culture uses a comma.
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void RunsTheCnvProgramOnTwoSamplesAndReturnsItsRegions(bool deleteTempFiles) {
-            Configure("DeleteTempFiles", deleteTempFiles.ToString());
+        [InlineData(true, "en-US")]
+        [InlineData(false, "de-DE")]
+        public void RunsTheCnvProgramOnTwoSamplesAndReturnsItsRegions(bool deleteTempFiles, string culture) {
+            locale = culture.Replace('-', '_') + ".UTF-8";
+            Configure("DeleteTempFiles", deleteTempFiles.ToString(), "ScoreThreshold", "62.25");
             var run = Run(Sample("S1", "Male one", "Male", Deletion()),
-                          Sample("", "Female two", "Female", Snps("X", 20, i => i >= 5 && i < 15 ? 0.5f : 0f)));
+                          Sample("", "Female two", "Female", Snps("X", 20, i => i >= 5 && i < 15 ? 0.625f : 0f)));
 
             Assert.Equal(0, run.Item1);
             Assert.Contains("Male one\t1\t1500\t2400\t1\t100\n", run.Item2);
-            Assert.Contains("Female two\tX\t1500\t2400\t3\t50\n", run.Item2);
+            Assert.Contains("Female two\tX\t1500\t2400\t3\t" + 62.5f.ToString(new CultureInfo(culture)) + "\n", run.Item2);
             Assert.Equal(deleteTempFiles ? new string[0] : new[] { "Female two.cnv", "Female two.txt", "S1.cnv", "S1.txt" }, WorkFiles());
         }
 
         [Fact]
         public void RedirectOutputLogsWhatTheProgramPrinted() {
             Configure("RedirectOutput", "true");
-            Assert.Equal(0, Run(Sample("S1", "One", "Male", Deletion())).Item1);
+            Assert.Equal(0, Run(Sample("S1", "One", "Male", Deletion()), Sample("S2", "Two", "Male", Snps("2", 4000, i => i % 2 * -1f))).Item1);
 
             string log = File.ReadAllText(Path.Combine(work, "S1.log.txt"));
             Assert.Contains("CnvProgram: 1 regions in 20 probes of sample S1", log);
             Assert.Contains("CnvProgram: wrote " + work + "\\S1.cnv", log);
+            // More than a pipe buffer of output does not stall the program.
+            Assert.Contains("CnvProgram: 2000 regions in 4000 probes of sample S2", File.ReadAllText(Path.Combine(work, "S2.log.txt")));
         }
 
         [Fact]
