@@ -374,26 +374,26 @@ private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) {
         float r                          = x + y;
 
         //GenTrain cluster parameter
-        float ThetaMean                  = snp.ClusterPositionAA.ThetaMean;
-        float ThetaMean2                 = snp.ClusterPositionAB.ThetaMean;
-        float ThetaMean3                 = snp.ClusterPositionBB.ThetaMean;
-        float RMean                      = snp.ClusterPositionAA.RMean;
-        float RMean2                     = snp.ClusterPositionAB.RMean;
-        float RMean3                     = snp.ClusterPositionBB.RMean;
+        float ThetaMean0                 = snp.ClusterPositionAA.ThetaMean;
+        float ThetaMean1                 = snp.ClusterPositionAB.ThetaMean;
+        float ThetaMean2                 = snp.ClusterPositionBB.ThetaMean;
+        float RMean0                     = snp.ClusterPositionAA.RMean;
+        float RMean1                     = snp.ClusterPositionAB.RMean;
+        float RMean2                     = snp.ClusterPositionBB.RMean;
 
-        if (theta < ThetaMean2)
+        if (theta < ThetaMean1)
         {
-            leftMean                     = ThetaMean;
-            rightMean                    = ThetaMean2;
-            leftRMean                    = RMean;
-            rightRMean                   = RMean2;
+            leftMean                     = ThetaMean0;
+            rightMean                    = ThetaMean1;
+            leftRMean                    = RMean0;
+            rightRMean                   = RMean1;
         }
         else
         {
-            leftMean                     = ThetaMean2;
-            rightMean                    = ThetaMean3;
-            leftRMean                    = RMean2;
-            rightRMean                   = RMean3;
+            leftMean                     = ThetaMean1;
+            rightMean                    = ThetaMean2;
+            leftRMean                    = RMean1;
+            rightRMean                   = RMean2;
         }
 
         // The expected R is interpolated linearly between the two cluster R means on either side
