@@ -298,26 +298,26 @@ private String SubstituteArgValues(string currentArgIn, string outputFile, strin
 
 private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) { 
     Hashtable sampleGenders       = new Hashtable();
-    string geno                   = "";
+    string gender                 = "";
     try {
-        geno                      = projectData.Gender;
+        gender                    = projectData.Gender;
     
         // Any gender beginning with M or m counts as male; every other value, an empty one
         // included, counts as female.
-        if(geno.ToUpper().StartsWith("M"))
-            geno                  = "male";
+        if(gender.ToUpper().StartsWith("M"))
+            gender                = "male";
         else 
-            geno                  = "female";
+            gender                = "female";
     }                                                                              
     catch (Exception e) {
-        geno                      = "female";
+        gender                    = "female";
         Console.WriteLine("Gender accessor isn't available, Error = " + e.Message);
     }
 
     if(projectData.SampleID == "")
-           sampleGenders.Add(projectData.SampleName, geno);
+           sampleGenders.Add(projectData.SampleName, gender);
     else
-            sampleGenders.Add(projectData.SampleID, geno);
+            sampleGenders.Add(projectData.SampleID, gender);
     return sampleGenders;
 }
 
@@ -411,21 +411,21 @@ private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) {
 	}
 
 	private string CreateInputFiles(ISampleAndChromosomeData2 projectData) {
-	    int snpRecord           = 0;
+	    int snpIndex            = 0;
     	string projectDir       = tempDir;
     	
     	String sampleid 			= projectData.SampleID;
   		if(sampleid == "")
 			sampleid				= projectData.SampleName;
   		
-    	string projDirTxt       = projectDir + "\\" + sampleid + properties.InputFilesExtension;
+    	string inputFile        = projectDir + "\\" + sampleid + properties.InputFilesExtension;
     
     	ISNPRecord2 snp         = null;
    		float lrr               = 0;
    	    float baf               = 0;
 
 	try {
-    	using (TextWriter tw    = new StreamWriter(projDirTxt, false))
+    	using (TextWriter tw    = new StreamWriter(inputFile, false))
         {
            	// The header line is written from InputFileColumnNames, while each row follows
            	// InputFileColumns; both lists need the same count and order for the columns to line
@@ -433,7 +433,7 @@ private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) {
            	String headers      = properties.InputFileColumnNames.Replace(",", "\t");
            	tw.WriteLine(headers);
 			for (int i = 0; i < projectData.NumberOfSnpRecord; i++) {
-		            snpRecord   = i;
+		            snpIndex    = i;
 		            snp         = projectData.GetSNPRecordV2(i);
 
 		            StringBuilder stringBuilder = new StringBuilder();
@@ -448,7 +448,7 @@ private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) {
             	}
         	}
    		
-    	inputFiles.Add(projDirTxt);
+    	inputFiles.Add(inputFile);
 
 	    }
     	catch (Exception e) {
@@ -456,7 +456,7 @@ private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) {
 		// The index of the record that failed and its sample context are put into the message so
 		// the bad record can be found; lrr and baf stay 0 here because nothing in this method
 		// assigns them.
-		exceptionMessage		+= "snp index = " + snpRecord + "\n";
+		exceptionMessage		+= "snp index = " + snpIndex + "\n";
 		exceptionMessage		+= "sample id = " + projectData.SampleID + "\n";
 		exceptionMessage		+= "sample name = " + projectData.SampleName + "\n";
 		exceptionMessage		+= "Chromosome = " + (snp == null ? "" : snp.Chromosome) + "\n";
