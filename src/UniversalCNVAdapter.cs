@@ -264,7 +264,7 @@ namespace UniversalCNVAdapterPlugin {
 		}
 	    	finally {
 	    		if(tw != null)
-	    			((IDisposable)tw).Dispose();
+	    			tw.Dispose();
 			}	
 		}
 
@@ -330,7 +330,7 @@ private Hashtable getSampleGenders(ISampleAndChromosomeData2 projectData) {
     	// Theta maps the angle to the range 0 to 1 for non-negative x and y, and r is the plain
     	// sum x + y, not a Euclidean length; for example x = y = 1 gives t = 0.5 and r = 2.
     	t                  = (float)(Math.Atan2(y, x) * 2 / Math.PI);
-    	r                  = (float)(x + y);
+    	r                  = x + y;
 	}
 
     private static float ComputeBAlleleFreq(ISNPRecord snp)
@@ -480,24 +480,18 @@ private string getColumnValue(ISNPRecord2 snp, String currentColumn) {
     else if(currentColumn == Position)
         colValue    = snp.ChromosomePosition.ToString();
     else if(currentColumn == LogRRatio) {
-        float lrr   = snp.LogR;
         // Numbers are written with a dot as decimal separator, whatever the current culture.
-        colValue    = lrr.ToString(CultureInfo.InvariantCulture);
+        colValue    = snp.LogR.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == BAlleleFreq) {
-        float baf   = snp.BAlleleFreq;
-        colValue    = baf.ToString(CultureInfo.InvariantCulture);
+        colValue    = snp.BAlleleFreq.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == XRaw) {
-        float xRaw  = snp.RawX;
-        colValue    = xRaw.ToString(CultureInfo.InvariantCulture);
+        colValue    = snp.RawX.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == YRaw) {
-        float yRaw  = snp.RawY;
-        colValue    = yRaw.ToString(CultureInfo.InvariantCulture);
+        colValue    = snp.RawY.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == XNorm) {
-        float xNorm = snp.NormX;
-        colValue    = xNorm.ToString(CultureInfo.InvariantCulture);
+        colValue    = snp.NormX.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == YNorm) {
-        float yNorm = snp.NormY;
-        colValue    = yNorm.ToString(CultureInfo.InvariantCulture);
+        colValue    = snp.NormY.ToString(CultureInfo.InvariantCulture);
     } else if(currentColumn == Call)
         colValue    = snp.Call.ToString();
     else if(currentColumn == HetFreq)
@@ -564,7 +558,7 @@ private void deleteTempFiles() {
 	}
 
 	foreach(string filePath in outputFiles)
-		System.IO.File.Delete(filePath);
+		File.Delete(filePath);
 	}
 
 	//---------------------------------------------------------
