@@ -89,7 +89,7 @@ namespace UniversalCNVAdapterPlugin
 
         private void SetProperties()
         {
-            // Every key is indexed directly and then dereferenced, so each of the seventeen keys
+            // Every key is indexed directly and then dereferenced, so each of the eighteen keys
             // must exist in the config file; an absent key returns null and throws here. Present
             // but empty values keep the field defaults.
             if(!string.IsNullOrEmpty(appSettings["AlgorithmName"].Value)) 
